@@ -241,10 +241,19 @@ public class MainManager : MonoBehaviour {
         INGAME = false;
         GameWasStarted = false;
 
-        // Sent to this GameObject, so a component here must handle CheckBestScore.
+        // Taken by CheckBestScore below, which asks PlayerData whether the score is a new best.
         SendMessage("CheckBestScore");
         stat.SendMessage("ActivateWin");
 
+    }
+    void CheckBestScore()
+    {
+        if (player.SaveBestScore())
+        {
+            bestScorePopupText.text = score.ToString();
+            bestScorePopup.SetActive(true);
+            _putYourName = true;
+        }
     }
     public void GAMEOVER()
     {
