@@ -464,8 +464,8 @@ public class MainManager : MonoBehaviour {
     IEnumerator IE_MoveUp()
     {
         // Sequence: slide, merge, slide again to close gaps left by merges, then spawn one tile
-        // only if something slid or merged. CONTROLS stays false until the end, so Update starts
-        // no new move meanwhile.
+        // if something slid or merged; on a full board the spawn is tried too, and ends the game.
+        // CONTROLS stays false until the end, so Update starts no new move meanwhile.
         wasMoved = false;
         CONTROLS = false;
         MoveUp();
@@ -474,7 +474,7 @@ public class MainManager : MonoBehaviour {
         MergeUP();
         MoveUp();
         yield return new WaitForSeconds(STEP_PAUSE_DURATION);
-        if (wasMoved)
+        if (wasMoved || TOTAL_COUNT >= MAX_COUNT)
         {
             SpawnMergeObject();
             // SPAWN gives the spawn animation time before input returns.
@@ -493,7 +493,7 @@ public class MainManager : MonoBehaviour {
         MergeDOWN();
         MoveDown();
         yield return new WaitForSeconds(STEP_PAUSE_DURATION);
-        if (wasMoved)
+        if (wasMoved || TOTAL_COUNT >= MAX_COUNT)
         {
             SpawnMergeObject();
             yield return new WaitForSeconds(SPAWN);
@@ -510,7 +510,7 @@ public class MainManager : MonoBehaviour {
         MergeLEFT();
         MoveLeft();
         yield return new WaitForSeconds(STEP_PAUSE_DURATION);
-        if (wasMoved)
+        if (wasMoved || TOTAL_COUNT >= MAX_COUNT)
         {
             SpawnMergeObject();
             yield return new WaitForSeconds(SPAWN);
@@ -527,7 +527,7 @@ public class MainManager : MonoBehaviour {
         MergeRIGHT();
         MoveRight();
         yield return new WaitForSeconds(STEP_PAUSE_DURATION);
-        if (wasMoved)
+        if (wasMoved || TOTAL_COUNT >= MAX_COUNT)
         {
             SpawnMergeObject();
             yield return new WaitForSeconds(SPAWN);
@@ -774,7 +774,7 @@ public class MainManager : MonoBehaviour {
                 }
                 break;
             default:
-                progres.text = progres_count.ToString() + "/9";
+                progres.text = progres_count.ToString() + "/10";
                 if (number * 2 == 1024)
                 {
                     WIN();
