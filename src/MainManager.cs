@@ -360,7 +360,8 @@ public class MainManager : MonoBehaviour {
         GameWasStarted = true;
         // INGAME must be true before Init, because both spawn methods do nothing unless it is set.
         INGAME = true;
-        // Tiles from an earlier game are removed before the new empty blocks are built.
+        // Tiles from an earlier game are removed before the new empty blocks are built. Destroy
+        // only acts at the end of the frame, so their cells are emptied here for RandomPosition.
         foreach (Numb nr in NumbersGrid)
         {
             if (nr != null)
@@ -368,6 +369,7 @@ public class MainManager : MonoBehaviour {
                 Destroy(nr.gameObject);
             }
         }
+        System.Array.Clear(NumbersGrid, 0, NumbersGrid.Length);
 
         foreach (GameObject block in baseGrid)
         {

@@ -145,6 +145,10 @@ public class GameTests
         s.Command("RestartGame");
         Assert.All(Cells(s), c => Assert.Equal(".", c));
         Assert.All(m.baseGrid.Cast<GameObject>(), block => Assert.True(block == null));
+        // Play again on a full board starts a game of two new tiles.
+        Lay(s, CheckerBoard);
+        s.Command("InitGame");
+        Assert.Equal(new[] { "2", "2" }, Cells(s).Where(c => c != "."));
     }
 
     [Fact]
