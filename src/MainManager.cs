@@ -798,7 +798,7 @@ public class MainManager : MonoBehaviour {
     {
         for (int i = 0; i < 4; i++)
         {
-            for (int j = 0; j < 3; j++)
+            for (int j = 2; j > -1; j--)
             {
                 if (NumbersGrid[i, j] && NumbersGrid[i, j+1])
                 {                
@@ -846,10 +846,11 @@ public class MainManager : MonoBehaviour {
                         Destroy(NumbersGrid[i, j].gameObject);
                         TOTAL_COUNT--;
                         NumbersGrid[i, j] = null;
-                        // This step, plus the loop's own, skips the cell just filled, so a merged
-                        // tile cannot merge again in the same move. A column of 2,2,2,2 becomes
-                        // two 4s, not one 8.
-                        j++;
+                        // The scan starts at the side the tiles move to, so the nearest pair merges
+                        // first. This step, plus the loop's own, skips the cell just emptied, and
+                        // a merged tile cannot merge again in the same move. A column of 2,2,2,2
+                        // becomes two 4s, not one 8.
+                        j--;
                     }
                 }
             }
@@ -860,7 +861,7 @@ public class MainManager : MonoBehaviour {
     {
         for (int i = 0; i < 4; i++)
         {
-            for (int j = 3; j > 0; j--)
+            for (int j = 1; j < 4; j++)
             {
                 if (NumbersGrid[i, j] && NumbersGrid[i, j-1])
                 {
@@ -890,8 +891,8 @@ public class MainManager : MonoBehaviour {
                         Destroy(NumbersGrid[i, j].gameObject);
                         TOTAL_COUNT--;
                         NumbersGrid[i, j] = null;
-                        // Skips the cell just filled, as in MergeUP.
-                        j--;
+                        // Skips the cell just emptied, as in MergeUP.
+                        j++;
                     }
                 }
             }
@@ -902,7 +903,7 @@ public class MainManager : MonoBehaviour {
     {
         for (int j = 0; j < 4; j++)
         {
-            for (int i = 3; i > 0; i--)
+            for (int i = 1; i < 4; i++)
             {
                 if (NumbersGrid[i, j] && NumbersGrid[i - 1, j])
                 {
@@ -932,8 +933,8 @@ public class MainManager : MonoBehaviour {
                         Destroy(NumbersGrid[i, j].gameObject);
                         TOTAL_COUNT--;
                         NumbersGrid[i, j] = null;
-                        // Skips the cell just filled, as in MergeUP.
-                        i--;
+                        // Skips the cell just emptied, as in MergeUP.
+                        i++;
                     }
                 }
             }
@@ -943,7 +944,7 @@ public class MainManager : MonoBehaviour {
     {
         for (int j = 0; j < 4; j++)
         {
-            for (int i = 0; i < 3; i++)
+            for (int i = 2; i > -1; i--)
             {
                 if (NumbersGrid[i, j] && NumbersGrid[i + 1, j])
                 {
@@ -973,8 +974,8 @@ public class MainManager : MonoBehaviour {
                         Destroy(NumbersGrid[i, j].gameObject);
                         TOTAL_COUNT--;
                         NumbersGrid[i, j] = null;
-                        // Skips the cell just filled, as in MergeUP.
-                        i++;
+                        // Skips the cell just emptied, as in MergeUP.
+                        i--;
                     }
                 }
             }

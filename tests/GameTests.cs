@@ -96,6 +96,17 @@ public class GameTests
         }
         Engine.Play(1f);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<ScoreFX>());
+        // Of three equal tiles in a line, the pair nearest the move merges.
+        foreach (var (key, before, after) in new[] {
+            ("left", "2 2 2 .  . . . .  . . . .  . . . .", "4 2 . .  . . . .  . . . .  . . . ."),
+            ("right", ". 2 2 2  . . . .  . . . .  . . . .", ". . 2 4  . . . .  . . . .  . . . ."),
+            ("up", "2 . . .  2 . . .  2 . . .  . . . .", "4 . . .  2 . . .  . . . .  . . . ."),
+            ("down", ". . . .  2 . . .  2 . . .  2 . . .", ". . . .  . . . .  2 . . .  4 . . .") })
+        {
+            Lay(s, before);
+            s.Command(key);
+            AssertSpawned(s, after);
+        }
     }
 
     [Fact]
