@@ -806,8 +806,8 @@ public class MainManager : MonoBehaviour {
                     int avatar = NumbersGrid[i, j].avatar;
                     
                     // The number > 0 test keeps rocks, which carry -1, from merging with each
-                    // other.
-                    if (number == NumbersGrid[i, j + 1].number && number > 0)
+                    // other. INGAME stops the move's other merges once one has won the set.
+                    if (number == NumbersGrid[i, j + 1].number && number > 0 && INGAME)
                     {
                         // The merge sound plays only when this value beats every earlier merge in
                         // the game; maxScoreValue is reset in InitGame.
@@ -867,7 +867,7 @@ public class MainManager : MonoBehaviour {
                 {
                     int number = NumbersGrid[i, j].number;
                     int avatar = NumbersGrid[i, j].avatar;
-                    if (number == NumbersGrid[i, j - 1].number && number > 0)
+                    if (number == NumbersGrid[i, j - 1].number && number > 0 && INGAME)
                     {
                         CheckNewScoreMerge(number);
                         if (!soundPop.isPlaying)
@@ -909,7 +909,7 @@ public class MainManager : MonoBehaviour {
                 {
                     int number = NumbersGrid[i, j].number;
                     int avatar = NumbersGrid[i, j].avatar;
-                    if (number == NumbersGrid[i - 1, j].number && number > 0)
+                    if (number == NumbersGrid[i - 1, j].number && number > 0 && INGAME)
                     {
                         CheckNewScoreMerge(number);
                         if (!soundPop.isPlaying)
@@ -950,7 +950,7 @@ public class MainManager : MonoBehaviour {
                 {
                     int number = NumbersGrid[i, j].number;
                     int avatar = NumbersGrid[i, j].avatar;
-                    if (number == NumbersGrid[i + 1, j].number && number > 0)
+                    if (number == NumbersGrid[i + 1, j].number && number > 0 && INGAME)
                     {
                         CheckNewScoreMerge(number);
                         if (!soundPop.isPlaying)

@@ -56,9 +56,10 @@ public class GameTests
         Assert.Equal(new[] { (".", "2") }, changed);
     }
 
+    // The 2s would merge after the winning pair in the same move, were the set not won.
     static void WinSet(Scene scene)
     {
-        Lay(scene, "16 16 . .  . . . .  . . . .  . . . .");
+        Lay(scene, "16 16 2 2  . . . .  . . . .  . . . .");
         scene.Command("left");
     }
 
@@ -213,6 +214,7 @@ public class GameTests
         MainManager m = s.manager;
         WinSet(s);
         Assert.All(Cells(s), c => Assert.Equal(".", c));
+        Assert.Equal(160, m.score);
         Assert.True(m.p_win.activeSelf);
         s.Command("InitGame");
         Assert.Equal(2, m.player.GetCurrentSet());
