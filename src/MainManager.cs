@@ -1024,7 +1024,6 @@ public class MainManager : MonoBehaviour {
             {
                 if (NumbersGrid[i, j] != null)
                 {
-                    int stepDown = j;
                     for (int k = 0; k < j; k++)
                     {
                         if (NumbersGrid[i, k] == null)
@@ -1054,7 +1053,6 @@ public class MainManager : MonoBehaviour {
             {
                 if (NumbersGrid[i, j] != null)
                 {
-                    int stepUp = i;
                     for (int k = 0; k < i; k++)
                     {
                         if (NumbersGrid[k, j] == null)
@@ -1085,7 +1083,6 @@ public class MainManager : MonoBehaviour {
             {
                 if (NumbersGrid[i, j] != null)
                 {
-                    int stepUp = i;
                     for (int k = 3; k > i; k--)
                     {
                             if (NumbersGrid[k, j] == null)
@@ -1208,7 +1205,7 @@ public class MainManager : MonoBehaviour {
             NumbersGrid[(int)pos.x, (int)pos.y].transform.parent = gameArea.transform;
             // -1 marks a rock. It fills a cell and counts toward TOTAL_COUNT, but the merge checks
             // exclude it.
-            NumbersGrid[(int)pos.x, (int)pos.y].GetComponent<Numb>().number = -1;
+            NumbersGrid[(int)pos.x, (int)pos.y].number = -1;
             NumbersGrid[(int)pos.x, (int)pos.y].renderer.material = rockMesh;
             NumbersGrid[(int)pos.x, (int)pos.y].animation.Play("perIn");
             TOTAL_COUNT++;
