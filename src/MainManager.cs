@@ -9,7 +9,7 @@ public class MainManager : MonoBehaviour {
 
     public static float TOTAL_LERP_DURATION = 0.4f;
     public static float STEP_PAUSE_DURATION = 0.1f;
-    public static float STEP_ = 0.17f;
+    public static float STEP_DURATION = 0.17f;
     public static float SPAWN = 0.3f;
     /// <summary>
     /// One slot for each cell of the four-by-four board.
@@ -471,8 +471,8 @@ public class MainManager : MonoBehaviour {
         wasMoved = false;
         CONTROLS = false;
         MoveUp();
-        // STEP_ gives the first slide time to play before merging.
-        yield return new WaitForSeconds(STEP_);
+        // STEP_DURATION gives the first slide time to play before merging.
+        yield return new WaitForSeconds(STEP_DURATION);
         MergeUP();
         MoveUp();
         yield return new WaitForSeconds(STEP_PAUSE_DURATION);
@@ -491,7 +491,7 @@ public class MainManager : MonoBehaviour {
         wasMoved = false;
         CONTROLS = false;
         MoveDown();
-        yield return new WaitForSeconds(STEP_);
+        yield return new WaitForSeconds(STEP_DURATION);
         MergeDOWN();
         MoveDown();
         yield return new WaitForSeconds(STEP_PAUSE_DURATION);
@@ -508,7 +508,7 @@ public class MainManager : MonoBehaviour {
         wasMoved = false;
         CONTROLS = false;
         MoveLeft();
-        yield return new WaitForSeconds(STEP_);
+        yield return new WaitForSeconds(STEP_DURATION);
         MergeLEFT();
         MoveLeft();
         yield return new WaitForSeconds(STEP_PAUSE_DURATION);
@@ -525,7 +525,7 @@ public class MainManager : MonoBehaviour {
         wasMoved = false;
         CONTROLS = false;
         MoveRight();
-        yield return new WaitForSeconds(STEP_);
+        yield return new WaitForSeconds(STEP_DURATION);
         MergeRIGHT();
         MoveRight();
         yield return new WaitForSeconds(STEP_PAUSE_DURATION);
